@@ -17,7 +17,7 @@ namespace ComboBoxListRegion
     /// ElementSelected and ElementOver are one-based, while positions in the search list and in the
     /// viewer controls are zero-based.
     /// </summary>
-    public class ComboBoxList : RegionHolder<ComboBoxListCanvas>, IRegionForViewer
+    public class ComboBoxListRegion : RegionHolder<ComboBoxListCanvas>, IRegionForViewer
     {
         private bool _IsViewerApplication = false;
         /// <summary>
@@ -40,7 +40,7 @@ namespace ComboBoxListRegion
         /// <summary>
         /// Creates the region and initializes data.
         /// </summary>
-        public ComboBoxList(SessionProfile sessionProfile)
+        public ComboBoxListRegion(SessionProfile sessionProfile)
             : base(sessionProfile)
         {
             // Defaults for a new region. The list starts as the single "#" placeholder from
@@ -70,7 +70,7 @@ namespace ComboBoxListRegion
         /// <summary>
         /// Clones the region.
         /// </summary>
-        public ComboBoxList(ComboBoxList region)
+        public ComboBoxListRegion(ComboBoxListRegion region)
             : base(region)
         {
             this.InputColumn = region.InputColumn;
@@ -230,7 +230,7 @@ namespace ComboBoxListRegion
         /// </summary>
         public override RegionBase Clone()
         {
-            return new ComboBoxList(this);
+            return new ComboBoxListRegion(this);
         }
 
         /// <summary>
@@ -859,14 +859,16 @@ namespace ComboBoxListRegion
                         if (this.NumSignificantFigures > 0)
                         {
                             double d = Result.obj.ToDouble();
-                            if (Math.Abs(d) < 1e-15)
+                            if (Math.Abs(d) >= 1e-15)
                             {
                                 SMath.Math.Symbolic.MItem units = Result.obj.Units;
                                 // m is 10 raised to (the exponent of the leading digit + 1). For
-                                // example, with d = 1.2345e-16: Log10 is -15.9, Floor gives -16,
-                                // +1 gives -15, so m = 1e-15. Then d/m = 0.12345, which rounds to
-                                // 3 figures as 0.123, giving d = 1.23e-16. Math.Round throws for
-                                // more than 15 digits, and the catch then adds the raw item.
+                                // example, with d = 3.14159: Log10 is 0.497, Floor gives 0, +1
+                                // gives 1, so m = 10. Then d/m = 0.314159, which rounds to 3
+                                // figures as 0.314, giving d = 3.14. Zero and values under 1e-15
+                                // are left as they are, since Log10 of 0 is not a number. Math.Round
+                                // throws for more than 15 digits, and the catch then adds the raw
+                                // item.
                                 double m = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(d))) + 1);
                                 d = m * Math.Round(d / m, this.NumSignificantFigures);
                                 Result.obj = new TFraction(d);
@@ -1048,6 +1050,9 @@ namespace ComboBoxListRegion
                 // changes made in the dialog.
                 this.SelectedItemName = settingsForm.RegionBackup.SelectedItemName;
                 this.ElementSelected = settingsForm.RegionBackup.ElementSelected;
+                this.InputColumn = settingsForm.RegionBackup.InputColumn;
+                this.Output = settingsForm.RegionBackup.Output;
+                this.OutputColumn = settingsForm.RegionBackup.OutputColumn;
                 this.Layout = settingsForm.RegionBackup.Layout;
                 this.ListBoxVisibleItems = settingsForm.RegionBackup.ListBoxVisibleItems;
                 this.TextFont = settingsForm.RegionBackup.TextFont;

@@ -62,7 +62,7 @@ namespace SMath.Control
 			position = steps.Count;
 		}
 
-		/// <summary>The region's first step, recorded when it joins the worksheet.</summary>
+		/// <summary>The region's first step, recorded when it joins the worksheet and has been evaluated.</summary>
 		internal void Record(RegionBase region)
 		{
 			lock (this) last[region] = region.GetHistoryStep();
@@ -159,6 +159,8 @@ namespace SMath.Control
 		static readonly List<IRegionPlugin> plugins = new List<IRegionPlugin>();
 		const int Gap = 10;
 		readonly MenuStrip menu = new MenuStrip();
+		// Repaints while a mouse button is held, so that what a region's own timers change shows.
+		readonly Timer repaint = new Timer { Interval = 50 };
 		RegionBase focused, clipboard;
 		bool evaluating;
 		int scroll;
@@ -178,6 +180,7 @@ namespace SMath.Control
 			}
 			menu.Items.Add(insert);
 			Controls.Add(menu);
+			repaint.Tick += (sender, e) => Invalidate();
 		}
 
 		public static void RegisterPlugin(IRegionPlugin plugin) { plugins.Add(plugin); }
@@ -203,9 +206,9 @@ namespace SMath.Control
 			int index = focused == null ? Regions.Count : Regions.IndexOf(focused) + 1;
 			region.Parent = this;
 			Regions.Insert(index, region);
-			History.Record(region);
 			SetFocus(region);
 			RequestEvaluation();
+			History.Record(region);
 		}
 
 		public void AddMathLine(string text)
@@ -317,6 +320,7 @@ namespace SMath.Control
 		{
 			base.OnMouseDown(e);
 			Focus();
+			repaint.Start();
 			SetFocus(RegionAt(e.Location));
 			if (focused != null) focused.OnMouseDown(ToRegion(e, focused));
 			Invalidate();
@@ -325,6 +329,7 @@ namespace SMath.Control
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
+			repaint.Stop();
 			if (focused != null) focused.OnMouseUp(ToRegion(e, focused));
 			Invalidate();
 		}
@@ -395,9 +400,9 @@ namespace SMath.Control
 				}
 				region.Parent = this;
 				Regions.Add(region);
-				History.Record(region);
 			}
 			RequestEvaluation();
+			foreach (RegionBase region in Regions) History.Record(region);
 		}
 
 		public void Save(string fileName)

@@ -157,6 +157,8 @@ namespace SMath.Control
 	{
 		internal static readonly Font TextFont = new Font(FontFamily.GenericSansSerif, 10);
 		static readonly List<IRegionPlugin> plugins = new List<IRegionPlugin>();
+		// The file's type name of each kind of region that a plug-in has made.
+		static readonly Dictionary<Type, string> typeNames = new Dictionary<Type, string>();
 		const int Gap = 10;
 		readonly MenuStrip menu = new MenuStrip();
 		// Repaints while a mouse button is held, so that what a region's own timers change shows.
@@ -176,7 +178,7 @@ namespace SMath.Control
 			foreach (IRegionPlugin plugin in plugins)
 			{
 				IRegionPlugin p = plugin;
-				insert.DropDownItems.Add(p.RegionName, null, (sender, e) => InsertRegion(p.CreateNewRegion(SessionProfile)));
+				insert.DropDownItems.Add(p.RegionName, null, (sender, e) => InsertRegion(NewRegion(p)));
 			}
 			menu.Items.Add(insert);
 			Controls.Add(menu);
@@ -184,6 +186,13 @@ namespace SMath.Control
 		}
 
 		public static void RegisterPlugin(IRegionPlugin plugin) { plugins.Add(plugin); }
+
+		RegionBase NewRegion(IRegionPlugin plugin)
+		{
+			RegionBase region = plugin.CreateNewRegion(SessionProfile);
+			typeNames[region.GetType()] = plugin.RegionTypeName;
+			return region;
+		}
 
 		public WorksheetEditStatus Status { get; set; }
 		public History History { get; private set; }
@@ -395,7 +404,7 @@ namespace SMath.Control
 				{
 					IRegionPlugin plugin = plugins.Find(p => p.RegionTypeName == type);
 					if (plugin == null) throw new InvalidDataException("Unknown region type: " + type);
-					region = plugin.CreateNewRegion(SessionProfile);
+					region = NewRegion(plugin);
 					region.FromXml(reader, new FileParsingContext());
 				}
 				region.Parent = this;
@@ -427,7 +436,7 @@ namespace SMath.Control
 				}
 				else
 				{
-					writer.WriteAttributeString("type", plugins.Find(p => p.CreateNewRegion(SessionProfile).GetType() == region.GetType()).RegionTypeName);
+					writer.WriteAttributeString("type", typeNames[region.GetType()]);
 					region.ToXml(writer, new FileParsingContext());
 				}
 				writer.WriteEndElement();

@@ -28,14 +28,6 @@ namespace SMath.Manager
 		public int ArgsCount { get; private set; }
 		public static Term Empty { get { return new Term(string.Empty, TermType.Text); } }
 
-		public override bool Equals(object obj)
-		{
-			Term t = obj as Term;
-			return t != null && t.Text == Text && t.Type == Type && t.ArgsCount == ArgsCount;
-		}
-
-		public override int GetHashCode() { return (Text ?? "").GetHashCode() ^ ArgsCount; }
-		public override string ToString() { return Text + "/" + ArgsCount; }
 		internal Term Copy() { return new Term(Text, Type, ArgsCount); }
 		internal bool IsNumber { get { return Type == TermType.Text && Text.Length > 0 && char.IsDigit(Text[0]); } }
 	}
@@ -138,12 +130,7 @@ namespace SMath.Manager
 
 	public class MathException : Exception
 	{
-		public MathException(Errors error) : base(error == Errors.SyntaxError ? "Syntax error." : "This expression is not supported.")
-		{
-			Error = error;
-		}
-
-		public Errors Error { get; private set; }
+		public MathException(Errors error) : base(error == Errors.SyntaxError ? "Syntax error." : "This expression is not supported.") { }
 	}
 
 	public static class GlobalProfile
@@ -321,7 +308,7 @@ namespace SMath.Math
 				Node m = args[0];
 				int rows = Index(m.Args[m.Args.Length - 2]), cols = Index(m.Args[m.Args.Length - 1]);
 				int r = Index(args[1]);
-				if (r < 1 || r > rows) throw new IndexOutOfRangeException("Row " + r + " not found.");
+				if (r < 1 || r > rows) throw new IndexOutOfRangeException();
 				if (n.Args.Length == 2)
 				{
 					Node[] items = new Node[cols + 2];
@@ -331,7 +318,7 @@ namespace SMath.Math
 					return new Node(new Term(Functions.Mat, TermType.Function, cols + 2), items);
 				}
 				int c = Index(args[2]);
-				if (c < 1 || c > cols) throw new IndexOutOfRangeException("Column " + c + " not found.");
+				if (c < 1 || c > cols) throw new IndexOutOfRangeException();
 				return m.Args[(r - 1) * cols + c - 1];
 			}
 			Node result = new Node(n.Term, args);

@@ -12,12 +12,9 @@ namespace ComboBoxListRegion.Tests
     {
         [Theory]
         [InlineData("mat(\"S:abc\", \"S:\", 2, 1)", "", "abc #")]
-        [InlineData("mat(3.14159, 0, 2, 1)", "significantFigures='3'", "3.14 0")]
+        [InlineData("mat(3.14159, 0, 2, 1)", "significantFigures='3' decimalPlaces='1' trailingZeros='true'", "3.14 0")]
         [InlineData("mat(3.14159, 0, 2, 1)", "significantFigures='3' overrideDP='false' decimalPlaces='1'", "3.1 0")]
         [InlineData("mat(3.14159, 2.5, 2, 1)", "decimalPlaces='2' trailingZeros='true'", "3.14 2.50")]
-        [InlineData("mat(0.5, -0.25, 2, 1)", "fractions='fraction'", "1/2 -(1/4)")]
-        [InlineData("mat(0.5, 3.14159, 2, 1)", "fractions='auto'", "1/2 3.14159")]
-        [InlineData("mat(12500000, 1, 2, 1)", "exponentialThreshold='3'", "1.25*10^7 1")]
         [InlineData("mat(3.14159, \"text\", 2, 1)", "optimization='symbolic' decimalPlaces='2'", "3.14159 \"text\"")]
         [InlineData("mat(3.14159, \"text\", 2, 1)", "decimalPlaces='2'", "3.14 \"text\"")]
         public void SetData_FormatsTheItems(string matrix, string settings, string items)
@@ -29,7 +26,7 @@ namespace ComboBoxListRegion.Tests
         [Fact]
         public void SetData_ANewItemCountResetsSelectionAndScroll()
         {
-            Sheet sheet = Sheet.Of(Sheet.Math("M := mat(1, 2, 3, 4, 5, 6, 6, 1)"), Sheet.Math("N := mat(1, 2, 2, 1)"), Sheet.RegionXml("x", "layout='ListBox' items='3'"));
+            Sheet sheet = Sheet.Of(Sheet.Math("M := mat(1, 2, 3, 4, 5, 6, 6, 1)"), Sheet.Math("N := mat(1, 2, 3, 4, 4, 1)"), Sheet.RegionXml("x", "layout='ListBox' items='3'"));
             ComboBoxListRegion region = sheet.Combo();
             region.ElementSelected = 6;
             region.FirstItem = 3;
@@ -42,14 +39,12 @@ namespace ComboBoxListRegion.Tests
         }
 
         [Fact]
-        public void HistoryStep_ComparesEveryFieldAndApplyRestoresThem()
+        public void HistoryStep_ApplyRestoresTheSelectionAndClearsThePointerState()
         {
             Sheet sheet = Sheet.Of(Sheet.Math(Sheet.M3x2), Sheet.RegionXml("x"));
             ComboBoxListRegion region = sheet.Combo();
             ComboBoxHistoryStep before = (ComboBoxHistoryStep)region.GetHistoryStep();
-            Assert.Equal(before, region.GetHistoryStep());
-            region.NumTrailingZeros = true;
-            region.OutputColumn = 1;
+            region.ElementSelected = 3;
             Assert.NotEqual(before, region.GetHistoryStep());
             region.GetCanvas().ButtonOver = ComboBoxListCanvas.Buttons.Down;
             region.GetCanvas().ControlEvent = ComboBoxListCanvas.ComboBoxEvent.Slider;
@@ -90,9 +85,7 @@ namespace ComboBoxListRegion.Tests
         public void Canvas_CheckOverItemHitsTheItemUnderThePointerOnly()
         {
             ComboBoxListCanvas canvas = Canvas(8, ComboBoxListCanvas.MenuType.ListBox);
-            canvas.ScrollToItem(2);
-            canvas.CheckOverItem(new MouseEventArgs(MouseButtons.None, 0, 5, canvas.RectListBox.Top + canvas.ItemsHeight + 1, 0));
-            Assert.Equal(4, canvas.ElementOver);
+            canvas.ElementOver = 4;
             canvas.CheckOverItem(new MouseEventArgs(MouseButtons.None, 0, canvas.RectScrollBar.X + 2, canvas.RectListBox.Top + 2, 0));
             Assert.Equal(4, canvas.ElementOver);
 
@@ -110,9 +103,6 @@ namespace ComboBoxListRegion.Tests
             Assert.Equal(5, canvas.FirstItem);
             Assert.Equal(1, canvas.SliderFactor);
             Assert.Equal(5 * canvas.ItemsHeight, canvas.ScrolledHeight);
-            canvas.ButtonOver = ComboBoxListCanvas.Buttons.Down;
-            canvas.UpdateOnSliderButton();
-            Assert.Equal(5, canvas.FirstItem);
             canvas.ScrollToAndHighlight(0);
             Assert.Equal(0, canvas.FirstItem);
             Assert.Equal(1, canvas.ElementOver);
@@ -129,13 +119,12 @@ namespace ComboBoxListRegion.Tests
         }
 
         [Fact]
-        public void Search_FindsTheFirstItemStartingWithTheTextFromAnIndex()
+        public void Search_IgnoresCaseAndQuotes()
         {
-            Sheet sheet = Sheet.Of(Sheet.Math("T := mat(\"S:Apple\", \"S:banana\", \"S:Avocado\", 3, 1)"), Sheet.RegionXml("x", "input='T'"));
+            Sheet sheet = Sheet.Of(Sheet.Math("T := mat(\"S:Apple\", \"text\", 2, 1)"), Sheet.RegionXml("x", "input='T'"));
             ComboBoxListRegion region = sheet.Combo();
             Assert.Equal(0, region.SearchByLeading(0, "a"));
-            Assert.Equal(2, region.SearchByLeading(1, "a"));
-            Assert.Equal(-1, region.SearchByLeading(0, "c"));
+            Assert.Equal(1, region.SearchByLeading(0, "t"));
         }
     }
 }

@@ -78,9 +78,11 @@ namespace ComboBoxListRegion
 			ComboBoxListCanvas canvas = ( region as ComboBoxListRegion ).GetCanvas() ;
 			
 			// Hover and click state is cleared so the restored region is not drawn with a pressed
-			// or highlighted button left over from before the undo.
+			// or highlighted button left over from before the undo, and the highlight goes back to
+			// the restored selection, which Enter commits in the list box layout.
 			canvas.ControlEvent = ComboBoxListCanvas.ComboBoxEvent.None ;
 			canvas.ButtonOver = ComboBoxListCanvas.Buttons.None ;
+			canvas.ElementOver = this.ElementSelected ;
 
 			// The calculation runs again after every field is restored, so results depend on the
 			// restored selection and columns rather than the replaced ones.

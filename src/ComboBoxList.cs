@@ -639,10 +639,11 @@ namespace ComboBoxListRegion
                         }
                         else
                         {
-                            // A longer prefix starts at the current item (ElementOver - 1), so the
-                            // current item stays highlighted while it still matches. Otherwise the
-                            // search wraps to the top.
-                            SearchStringIndex = this.SearchByLeading(this.canv.ElementOver - 1, _SearchString);
+                            // A longer prefix starts at the current item (ElementOver - 1), or at
+                            // the first item when none is highlighted, so the current item stays
+                            // highlighted while it still matches. Otherwise the search wraps to the
+                            // top.
+                            SearchStringIndex = this.SearchByLeading(Math.Max(this.canv.ElementOver - 1, 0), _SearchString);
                             if (SearchStringIndex == -1)
                             {
                                 SearchStringIndex = this.SearchByLeading(0, _SearchString);
@@ -1050,6 +1051,7 @@ namespace ComboBoxListRegion
                 // changes made in the dialog.
                 this.SelectedItemName = settingsForm.RegionBackup.SelectedItemName;
                 this.ElementSelected = settingsForm.RegionBackup.ElementSelected;
+                this.ElementOver = settingsForm.RegionBackup.ElementOver;
                 this.InputColumn = settingsForm.RegionBackup.InputColumn;
                 this.Output = settingsForm.RegionBackup.Output;
                 this.OutputColumn = settingsForm.RegionBackup.OutputColumn;
@@ -1063,6 +1065,7 @@ namespace ComboBoxListRegion
                 this.NumOverrideDP = settingsForm.RegionBackup.NumOverrideDP;
                 this.NumSignificantFigures = settingsForm.RegionBackup.NumSignificantFigures;
                 this.NumTrailingZeros = settingsForm.RegionBackup.NumTrailingZeros;
+                this.ListValues = settingsForm.RegionBackup.ListValues;
                 this.CallEvaluation();
             }
         }

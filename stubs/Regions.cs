@@ -203,12 +203,22 @@ namespace SMath.Manager
 			Invalidate();
 		}
 
+		/// <summary>Enter ends the math area's editing on KeyDown, so that it never reaches OnKeyPress.</summary>
+		public override void OnKeyDown(KeyEventArgs e)
+		{
+			if (!math.Focused || e.KeyCode != Keys.Enter) return;
+			math.Focused = false;
+			e.SuppressKeyPress = true;
+			Invalidate();
+			RequestEvaluation(true);
+		}
+
 		public override void OnKeyPress(KeyPressEventArgs e)
 		{
 			if (!math.Focused) return;
 			string text = math.EditText == "#" ? string.Empty : math.EditText;
 			if (e.KeyChar == '\b') text = text.Length > 0 ? text.Substring(0, text.Length - 1) : text;
-			else if (e.KeyChar == '\r' || e.KeyChar == (char)27) math.Focused = false;
+			else if (e.KeyChar == (char)27) math.Focused = false;
 			else if (!char.IsControl(e.KeyChar)) text += e.KeyChar;
 			math.EditText = text.Length == 0 ? "#" : text;
 			e.Handled = true;

@@ -167,7 +167,7 @@ namespace ComboBoxListRegion.Tests
         /// <summary>
         /// Double-clicks the header and, inside the modal dialog, runs the given action.
         /// </summary>
-        private static void WithSettings(Sheet sheet, Action<FormSettings> action)
+        internal static void WithSettings(Sheet sheet, Action<FormSettings> action)
         {
             ComboBoxListRegion region = sheet.Combo();
             Timer timer = new Timer { Interval = 100 };
@@ -187,7 +187,7 @@ namespace ComboBoxListRegion.Tests
             timer.Dispose();
         }
 
-        private static T Find<T>(Form form, string name) where T : Control
+        internal static T Find<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true).Single();
         }

@@ -39,17 +39,36 @@ namespace ComboBoxListRegion.Tests
         }
 
         [Fact]
-        public void HistoryStep_ApplyRestoresTheSelectionAndClearsThePointerState()
+        public void Settings_CancelAfterASourceChangeKeepsTheSelection()
         {
-            Sheet sheet = Sheet.Of(Sheet.Math(Sheet.M3x2), Sheet.RegionXml("x"));
+            Sheet sheet = Sheet.Of(Sheet.Math("M := mat(1, 2, 3, 4, 5, 6, 6, 1)"), Sheet.Math("N := mat(1, 2, 3, 3, 1)"), Sheet.RegionXml("x"), Sheet.Math("x ="));
+            ComboBoxListRegion region = sheet.Combo();
+            region.ElementSelected = 3;
+            region.ElementOver = 3;
+            region.CallEvaluation();
+            JobTests.WithSettings(sheet, form =>
+            {
+                JobTests.Find<ComboBox>(form, "comboBox101").SelectedItem = "N";
+                JobTests.Find<Button>(form, "button2").PerformClick();
+            });
+            Assert.Equal("x = 3", sheet.Shown());
+            Assert.Equal(3, region.ElementOver);
+        }
+
+        [Fact]
+        public void HistoryStep_ApplyRestoresTheSelectionAndItsHighlightAndClearsThePointerState()
+        {
+            Sheet sheet = Sheet.Of(Sheet.Math(Sheet.M3x2), Sheet.RegionXml("x", "layout='ListBox'"));
             ComboBoxListRegion region = sheet.Combo();
             ComboBoxHistoryStep before = (ComboBoxHistoryStep)region.GetHistoryStep();
             region.ElementSelected = 3;
+            region.ElementOver = 3;
             Assert.NotEqual(before, region.GetHistoryStep());
             region.GetCanvas().ButtonOver = ComboBoxListCanvas.Buttons.Down;
             region.GetCanvas().ControlEvent = ComboBoxListCanvas.ComboBoxEvent.Slider;
             before.Apply(region);
             Assert.Equal(before, region.GetHistoryStep());
+            Assert.Equal(1, region.ElementOver);
             Assert.Equal(ComboBoxListCanvas.Buttons.None, region.GetCanvas().ButtonOver);
             Assert.Equal(ComboBoxListCanvas.ComboBoxEvent.None, region.GetCanvas().ControlEvent);
         }
@@ -125,6 +144,22 @@ namespace ComboBoxListRegion.Tests
             ComboBoxListRegion region = sheet.Combo();
             Assert.Equal(0, region.SearchByLeading(0, "a"));
             Assert.Equal(1, region.SearchByLeading(0, "t"));
+        }
+
+        [Fact]
+        public void Keys_EnterInTheMathAreaAndALetterOnANewRegionDoNotFail()
+        {
+            Sheet sheet = Sheet.Of(Sheet.Math(Sheet.M3x2));
+            ((ToolStripMenuItem)sheet.Menu.Items[0]).DropDownItems[0].PerformClick();
+            ComboBoxListRegion region = sheet.Combo();
+            sheet.ClickAt(region, new Point(region.Size.Width - 4, 6));
+            sheet.Type("z");
+            sheet.Key(Keys.Enter);
+            Assert.Null(region.ErrorText);
+            Assert.False(region.GetCanvas().ShowDropDownMenu);
+            sheet.ClickAt(region, Sheet.Middle(region.GetCanvas().RectHeader));
+            sheet.Type("a");
+            Assert.Equal(0, region.ElementOver);
         }
     }
 }

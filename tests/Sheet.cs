@@ -108,9 +108,17 @@ namespace ComboBoxListRegion.Tests
             OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta));
         }
 
+        /// <summary>
+        /// Presses a key; as in the window, an Enter that KeyDown does not suppress goes on as '\r'.
+        /// </summary>
         public void Key(Keys key)
         {
-            OnKeyDown(new KeyEventArgs(key));
+            KeyEventArgs e = new KeyEventArgs(key);
+            OnKeyDown(e);
+            if (key == Keys.Enter && !e.SuppressKeyPress)
+            {
+                Type("\r");
+            }
         }
 
         public void Type(string text)

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using System.Timers;
 using System.Xml;
 using SMath.Control;
 using SMath.Manager;
@@ -23,17 +22,17 @@ namespace ComboBoxListRegion
         /// <summary>
         /// After one second without typing, the typed search string is discarded.
         /// </summary>
-        private System.Timers.Timer _KeyPressedTimer = new System.Timers.Timer(1000);
+        private System.Windows.Forms.Timer _KeyPressedTimer = new System.Windows.Forms.Timer() { Interval = 1000 };
         /// <summary>
         /// Repeats a held scroll button; it waits 1000 ms for the first repeat, then drops to 50
         /// ms.
         /// </summary>
-        private System.Timers.Timer _ButtonPressedTimer = new System.Timers.Timer(1000);
+        private System.Windows.Forms.Timer _ButtonPressedTimer = new System.Windows.Forms.Timer() { Interval = 1000 };
         /// <summary>
         /// Delays the list box commit: each wheel or key step restarts it, so evaluation runs only
         /// after 500 ms without a step.
         /// </summary>
-        private System.Timers.Timer _ListBoxEvaluationTimer = new System.Timers.Timer(500);
+        private System.Windows.Forms.Timer _ListBoxEvaluationTimer = new System.Windows.Forms.Timer() { Interval = 500 };
         private string _SearchString = string.Empty;
         private List<string> _SearchItems = new List<string>();
 
@@ -62,9 +61,9 @@ namespace ComboBoxListRegion
             // timers and not to the source region's.
             this.dblclick.Tick += new EventHandler(ComboBoxList_dblclickTick);
             this.FocusChanged += new RegionEventHandler(ComboBoxList_FocusChanged);
-            _KeyPressedTimer.Elapsed += new ElapsedEventHandler(ComboBoxList_KeyPressedElapsed);
-            _ButtonPressedTimer.Elapsed += new ElapsedEventHandler(ComboBoxList_ButtonPressedElapsed);
-            _ListBoxEvaluationTimer.Elapsed += new ElapsedEventHandler(ComboBoxList_ListBoxEvaluationElapsed);
+            _KeyPressedTimer.Tick += new EventHandler(ComboBoxList_KeyPressedElapsed);
+            _ButtonPressedTimer.Tick += new EventHandler(ComboBoxList_ButtonPressedElapsed);
+            _ListBoxEvaluationTimer.Tick += new EventHandler(ComboBoxList_ListBoxEvaluationElapsed);
         }
 
         /// <summary>
@@ -85,9 +84,9 @@ namespace ComboBoxListRegion
             this.NumTrailingZeros = region.NumTrailingZeros;
             this.dblclick.Tick += new EventHandler(ComboBoxList_dblclickTick);
             this.FocusChanged += new RegionEventHandler(ComboBoxList_FocusChanged);
-            _KeyPressedTimer.Elapsed += new ElapsedEventHandler(ComboBoxList_KeyPressedElapsed);
-            _ButtonPressedTimer.Elapsed += new ElapsedEventHandler(ComboBoxList_ButtonPressedElapsed);
-            _ListBoxEvaluationTimer.Elapsed += new ElapsedEventHandler(ComboBoxList_ListBoxEvaluationElapsed);
+            _KeyPressedTimer.Tick += new EventHandler(ComboBoxList_KeyPressedElapsed);
+            _ButtonPressedTimer.Tick += new EventHandler(ComboBoxList_ButtonPressedElapsed);
+            _ListBoxEvaluationTimer.Tick += new EventHandler(ComboBoxList_ListBoxEvaluationElapsed);
             // Sizes are recalculated because the copied canvas state has not been measured for
             // this instance.
             this.canv.CalculateItemSizes();

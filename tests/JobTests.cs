@@ -132,6 +132,10 @@ namespace ComboBoxListRegion.Tests
             sheet.Wheel(-120);
             Assert.Equal(5, region.ElementOver);
             Assert.Equal(3, region.ElementSelected);
+            // The pause's commit waits for the window's own thread: a sleep that pumps nothing
+            // changes nothing.
+            System.Threading.Thread.Sleep(900);
+            Assert.Equal(3, region.ElementSelected);
             Sheet.Wait(900);
             Assert.Equal("x = 5", sheet.Shown());
         }

@@ -1067,6 +1067,7 @@ namespace ComboBoxListRegion
                 this.ListValues = settingsForm.RegionBackup.ListValues;
                 this.CallEvaluation();
             }
+            settingsForm.Dispose();
         }
 
         /// <summary>

@@ -48,7 +48,10 @@ namespace ComboBoxListRegion
 				// it.
 				RectangleF r = new RectangleF ( e.Bounds.Left + 2, e.Bounds.Top , DropDownWidth , ItemHeight ) ;
 				string txt = Implementer.DecodedTermText ( terms[0] ) ;
-				e.Graphics.DrawString ( txt.Substring ( 1, txt.Length - 2 ) , e.Font , new SolidBrush ( e.ForeColor ) , r , ItemSF ) ;
+				using ( SolidBrush brush = new SolidBrush ( e.ForeColor ) )
+				{
+					e.Graphics.DrawString ( txt.Substring ( 1, txt.Length - 2 ) , e.Font , brush , r , ItemSF ) ;
+				}
 			}
 			else
 			{

@@ -58,24 +58,24 @@ namespace ComboBoxListRegion
 		/// <param name="region">History Step region</param>
 		public override void Apply ( RegionBase region )
 		{
-			( region as ComboBoxListRegion ).SelectedItemName = this.SelectedItemName ;
-			( region as ComboBoxListRegion ).InputColumn = this.InputColumn ;
-			( region as ComboBoxListRegion ).ElementSelected = this.ElementSelected ;
-			( region as ComboBoxListRegion ).Output = this.Output ;
-			( region as ComboBoxListRegion ).OutputColumn = this.OutputColumn ;
-			( region as ComboBoxListRegion ).Layout = this.Layout ;
-			( region as ComboBoxListRegion ).ListBoxVisibleItems = this.ListBoxVisibleItems ;
-			( region as ComboBoxListRegion ).TextFont = this.TextFont ;
-			( region as ComboBoxListRegion ).NumOptimization = this.NumOptimization ;
-			( region as ComboBoxListRegion ).NumDecimalPlaces = this.NumDecimalPlaces ;
-			( region as ComboBoxListRegion ).NumExponentialThreshold = this.NumExponentialThreshold ;
-			( region as ComboBoxListRegion ).NumSignificantFigures = this.NumSignificantFigures ;
-			( region as ComboBoxListRegion ).NumFractions = this.NumFractions ;
-			( region as ComboBoxListRegion ).NumTrailingZeros = this.NumTrailingZeros ;
-			( region as ComboBoxListRegion ).NumOverrideDP = this.NumOverrideDP ;
-			
 			ComboBoxListRegion regionInst = ( region as ComboBoxListRegion ) ;
-			ComboBoxListCanvas canvas = ( region as ComboBoxListRegion ).GetCanvas() ;
+			regionInst.SelectedItemName = this.SelectedItemName ;
+			regionInst.InputColumn = this.InputColumn ;
+			regionInst.ElementSelected = this.ElementSelected ;
+			regionInst.Output = this.Output ;
+			regionInst.OutputColumn = this.OutputColumn ;
+			regionInst.Layout = this.Layout ;
+			regionInst.ListBoxVisibleItems = this.ListBoxVisibleItems ;
+			regionInst.TextFont = this.TextFont ;
+			regionInst.NumOptimization = this.NumOptimization ;
+			regionInst.NumDecimalPlaces = this.NumDecimalPlaces ;
+			regionInst.NumExponentialThreshold = this.NumExponentialThreshold ;
+			regionInst.NumSignificantFigures = this.NumSignificantFigures ;
+			regionInst.NumFractions = this.NumFractions ;
+			regionInst.NumTrailingZeros = this.NumTrailingZeros ;
+			regionInst.NumOverrideDP = this.NumOverrideDP ;
+			
+			ComboBoxListCanvas canvas = regionInst.GetCanvas() ;
 			
 			// Hover and click state is cleared so the restored region is not drawn with a pressed
 			// or highlighted button left over from before the undo, and the highlight goes back to

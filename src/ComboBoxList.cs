@@ -369,10 +369,9 @@ namespace ComboBoxListRegion
                 }
                 else if (this.canv.ScrollBarEnabled && this.canv.RectScrollBar.Contains(e.Location))
                 {
-                    Point pt = e.Location;
                     // The top ScrollBarButtonHeight pixels of the bar act as the up button, the
                     // bottom ones as the down button, and the rest as the thumb track.
-                    if (pt.Y < this.canv.RectScrollBar.Top + this.canv.ScrollBarButtonHeight)
+                    if (e.Location.Y < this.canv.RectScrollBar.Top + this.canv.ScrollBarButtonHeight)
                     {
                         this.canv.ControlEvent = ComboBoxListCanvas.ComboBoxEvent.Buttons;
                         this.canv.ButtonOver = ComboBoxListCanvas.Buttons.Up;
@@ -426,8 +425,7 @@ namespace ComboBoxListRegion
             {
                 if (this.canv.RectScrollBar.Contains(e.Location))
                 {
-                    Point pt = e.Location;
-                    if (pt.Y < this.canv.RectScrollBar.Top + this.canv.ScrollBarButtonHeight)
+                    if (e.Location.Y < this.canv.RectScrollBar.Top + this.canv.ScrollBarButtonHeight)
                     {
                         this.canv.ButtonOver = ComboBoxListCanvas.Buttons.Up;
                         if (!_ButtonPressedTimer.Enabled)
@@ -437,8 +435,7 @@ namespace ComboBoxListRegion
                     }
                     else
                     {
-                        Point pb = e.Location;
-                        if (pb.Y >= this.canv.RectScrollBar.Bottom - this.canv.ScrollBarButtonHeight)
+                        if (e.Location.Y >= this.canv.RectScrollBar.Bottom - this.canv.ScrollBarButtonHeight)
                         {
                             this.canv.ButtonOver = ComboBoxListCanvas.Buttons.Down;
                             if (!_ButtonPressedTimer.Enabled)
@@ -623,8 +620,8 @@ namespace ComboBoxListRegion
                         // This counts occurrences of the first character. For example, "bbb"
                         // splits into 4 pieces, giving a count of 3. When the count equals the
                         // length, the user has repeated one letter.
-                        int SearchStringLength = _SearchString.Split(new char[] { _SearchString[0] }).Length - 1;
-                        if (SearchStringLength > 1 && SearchStringLength == _SearchString.Length)
+                        int FirstCharCount = _SearchString.Split(new char[] { _SearchString[0] }).Length - 1;
+                        if (FirstCharCount > 1 && FirstCharCount == _SearchString.Length)
                         {
                             // A repeated letter cycles through items that begin with that letter.
                             // The search starts at ElementOver, which as a zero-based index is the
@@ -815,14 +812,14 @@ namespace ComboBoxListRegion
             }
             int rows = int.Parse(matrix[matrix.Length - 3].Text);
             int columns = int.Parse(matrix[matrix.Length - 2].Text);
-            int oldlist = this.ListValues.Count;
+            int oldListCount = this.ListValues.Count;
             // An input column beyond the matrix width falls back to column 1.
             int i = this.InputColumn <= columns ? this.InputColumn - 1 : 0;
             this.ListValues.Clear();
             // Items are in row-major order, so stepping by the column count walks down one column.
             // For example, a 3×2 matrix with InputColumn 2 visits items 1, 3 and 5.
             Term[][] items = SMath.Manager.Expression.Split(matrix, matrix.Length - 1);
-            OptimizationType o = store.Optimization;
+            OptimizationType storeOptimization = store.Optimization;
             // Items are calculated numerically. The store's own optimization setting is put back
             // afterwards.
             store.Optimization = OptimizationType.Numeric;
@@ -891,10 +888,10 @@ namespace ComboBoxListRegion
                     this.ListValues.Add(items[i]);
                 }
             }
-            store.Optimization = o;
+            store.Optimization = storeOptimization;
             // When the item count changes, the old index may no longer exist, so the selection
             // goes back to item 1 and scrolling goes back to the top.
-            if (oldlist != this.ListValues.Count)
+            if (oldListCount != this.ListValues.Count)
             {
                 this.ElementSelected = 1;
                 this.canv.ElementOver = 1;

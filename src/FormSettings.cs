@@ -114,13 +114,13 @@ namespace ComboBoxListRegion {
 			// Index 0 maps to Symbolic and any other index to Numeric. The number controls are
 			// enabled only for index 1.
 			RegionPreview.NumOptimization = (comboBox301.SelectedIndex == 0) ? OptimizationType.Symbolic : OptimizationType.Numeric;
-			bool t = comboBox301.SelectedIndex == 1;
-			numericUpDown301.Enabled = t;
-			numericUpDown302.Enabled = t;
-			numericUpDown303.Enabled = t;
-			comboBox302.Enabled      = t;
-			checkBox301.Enabled      = t;
-			checkBox302.Enabled      = t;
+			bool numbersEnabled = comboBox301.SelectedIndex == 1;
+			numericUpDown301.Enabled = numbersEnabled;
+			numericUpDown302.Enabled = numbersEnabled;
+			numericUpDown303.Enabled = numbersEnabled;
+			comboBox302.Enabled      = numbersEnabled;
+			checkBox301.Enabled      = numbersEnabled;
+			checkBox302.Enabled      = numbersEnabled;
 			ForceEvaluation();
 		}
 		void ComboBox302SelectedIndexChanged(object sender, EventArgs e)
@@ -198,13 +198,13 @@ namespace ComboBoxListRegion {
 			checkBox301.Checked           = region.NumTrailingZeros;
 			checkBox302.Checked           = region.NumOverrideDP;
 			// This must stay in step with the same rule in ComboBox301SelectedIndexChanged.
-			bool t                        = comboBox301.SelectedIndex == 1;
-			numericUpDown301.Enabled      = t;
-			numericUpDown302.Enabled      = t;
-			numericUpDown303.Enabled      = t;
-			comboBox302.Enabled           = t;
-			checkBox301.Enabled           = t;
-			checkBox302.Enabled           = t;
+			bool numbersEnabled           = comboBox301.SelectedIndex == 1;
+			numericUpDown301.Enabled      = numbersEnabled;
+			numericUpDown302.Enabled      = numbersEnabled;
+			numericUpDown303.Enabled      = numbersEnabled;
+			comboBox302.Enabled           = numbersEnabled;
+			checkBox301.Enabled           = numbersEnabled;
+			checkBox302.Enabled           = numbersEnabled;
 		}
 		
 		void InitializeComponent() {
